@@ -6,14 +6,6 @@ namespace Archiver.Infrastructure
 {
 
 
-    public interface IGitReposFactory
-    {
-        IGitRepos CreateGitRepos(LoggerInterface logger, string sPathToGitExe, string sPath);
-
-        ClrLib.GIT.Intf.IGitWrapper CreateGitWrapper(string pathToGitExe, string gitRepositoryPath, IProcessStarter processStarter, LoggerInterface logger = null);
-    }
-
-
     /// <summary>
     /// Lazily created process-wide factory; callers go through the interface so another
     /// implementation can be swapped in.

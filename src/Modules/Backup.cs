@@ -1,6 +1,5 @@
 namespace Archiver.Modules {
   using ClrLib;
-  using ClrLib.IO;
   using ClrLib.Logging.Intf;
   using ClrLib.System_wrappers;
   using weldavik.bridge;
