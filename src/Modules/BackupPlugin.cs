@@ -40,8 +40,8 @@ namespace Archiver.Modules
         }
 
         /// <summary>
-        /// Finalizer: Dispose(false) releases nothing managed. vSaveRegKey then reads m_Backup,
-        /// which Dispose(true) has set to null, and it runs only when Dispose was never called.
+        /// Finalizer: Dispose(false) releases nothing managed. vSaveRegKey then saves the settings;
+        /// it runs only when Dispose was never called.
         /// </summary>
         ~BackupPlugin()
         {
@@ -638,7 +638,10 @@ namespace Archiver.Modules
         *
         **************************************************
         */
-        private static IEnumerable<string> sSubDirsToSkip = new List<string>{
+        /// <summary>
+        /// Also the top-level folders that a restore leaves alone.
+        /// </summary>
+        internal static IEnumerable<string> sSubDirsToSkip = new List<string>{
             @".git",
             @"backup",
             @"offline",
@@ -697,7 +700,7 @@ namespace Archiver.Modules
 
         private void vSaveRegKey()
         {
-            if (string.IsNullOrWhiteSpace(m_sRegKey))
+            if (string.IsNullOrWhiteSpace(m_sRegKey) || m_Backup == null)
             {
                 return;
             }
