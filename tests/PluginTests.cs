@@ -1,0 +1,96 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Windows.Forms;
+
+using Archiver.UI;
+
+using Xunit;
+
+namespace Archiver.Tests
+{
+    public class PluginTests
+    {
+        [Fact]
+        public void StartOnAProjectWithoutRevisionsMakesOneAutobackup()
+        {
+            var started = new Started();
+
+            Assert.Equal(new[] { "Autobackup" }, started.Revisions().Select(r => r.Name));
+        }
+
+        [Fact]
+        public void StartOnAMissingProjectMakesNoRevisionAndLaterBackupsDoNothing()
+        {
+            var project = Path.Combine(Host.NewFolder(), "missing");
+            // On a thread of its own, so that no stack holds the module when it is finalized.
+            var thread = new Thread(() => StartAndBackUpOnMissingProject(project));
+            thread.Start();
+            thread.Join();
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+
+            Assert.False(Directory.Exists(project));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void StartAndBackUpOnMissingProject(string project)
+        {
+            var started = new Started(project);
+            started.Module.DoBackup("named", "a description");
+            started.Module.AutoBackup(true);
+        }
+
+        /// <summary>
+        /// A project with plan.dwg "first" (the start's Autobackup), then plan.dwg "second" and
+        /// added.dxf (revision "two"); the user picks the older revision in the dialog.
+        /// </summary>
+        private static Started RestoreTheOlderRevision(string button)
+        {
+            var project = Host.NewFolder();
+            File.WriteAllText(Path.Combine(project, "plan.dwg"), "first");
+            var started = new Started(project);
+            File.WriteAllText(started.File("plan.dwg"), "second");
+            File.WriteAllText(started.File("added.dxf"), "later");
+            started.Module.DoBackup("two", "");
+
+            Assert.True(Ui.Drive(() => started.Module.AutomaticBackupsUI(started.Bridge),
+                Ui.Click<AutomaticBackupsUI>(button),
+                Ui.Click<SelectRevisionUI>("ok", form =>
+                {
+                    var grid = Ui.Find<DataGridView>(form, "dataGridView1");
+                    grid.CurrentCell = grid.Rows[1].Cells[0];
+                }),
+                Ui.Answer(DialogResult.Yes, Host.Localization.localize("Archiver", "MessageBox_ConfirmRestore")),
+                Ui.Answer(DialogResult.OK),
+                Ui.Click<AutomaticBackupsUI>("close")));
+            return started;
+        }
+
+        [Fact]
+        public void RestoringAnOlderRevisionBringsItsFilesBackIntoTheProject()
+        {
+            var started = RestoreTheOlderRevision("restoreRevisionButton");
+
+            Assert.Equal("first", File.ReadAllText(started.File("plan.dwg")));
+            Assert.False(File.Exists(started.File("added.dxf")));
+            Assert.Equal("Restore", started.Revisions().First().Name);
+            Assert.Equal(new[] { "closeProject", "openProject" }, started.Bridge.Calls);
+        }
+
+        [Fact]
+        public void RestoringIntoASubFolderLeavesTheProjectAlone()
+        {
+            var started = RestoreTheOlderRevision("restoreIntoButton");
+
+            var restored = Directory.GetDirectories(started.File("backup")).Single();
+            Assert.Equal("first", File.ReadAllText(Path.Combine(restored, "plan.dwg")));
+            Assert.False(File.Exists(Path.Combine(restored, "added.dxf")));
+            Assert.False(Directory.Exists(Path.Combine(restored, ".git")));
+            Assert.Equal("second", File.ReadAllText(started.File("plan.dwg")));
+            Assert.Equal("two", started.Revisions().First().Name);
+        }
+    }
+}
