@@ -3,9 +3,12 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 
 using Archiver.Domain;
+using Archiver.Modules;
 using Archiver.Util;
 
 using ClrLib;
@@ -77,6 +80,15 @@ namespace Archiver.Tests
             Module.StartAutomaticBackups(Host.NewDirectories(Project), Host.Localization, RegistryKey);
         }
 
+        /// <summary>
+        /// Until the automatic backup that the module runs on a thread of its own has ended.
+        /// </summary>
+        internal void WaitForBackup()
+        {
+            var plugin = (BackupPlugin)typeof(ArchiverModule).GetField("m_backupPlugin", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Module);
+            for (int i = 0; i < 600 && plugin.m_boArchivingInProgress; i++) Thread.Sleep(100);
+        }
+
         internal string File(string name) { return Path.Combine(Project, name); }
 
         internal List<Revision> Revisions()
@@ -95,7 +107,7 @@ namespace Archiver.Tests
         {
             int next = 0;
             var watch = Stopwatch.StartNew();
-            using (var timer = new Timer { Interval = 250 })
+            using (var timer = new System.Windows.Forms.Timer { Interval = 250 })
             {
                 timer.Tick += (sender, e) =>
                 {
