@@ -5,6 +5,7 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Windows.Forms;
 
+using Archiver.Impl.Domain;
 using Archiver.UI;
 
 using Xunit;
@@ -91,6 +92,13 @@ namespace Archiver.Tests
             Assert.False(Directory.Exists(Path.Combine(restored, ".git")));
             Assert.Equal("second", File.ReadAllText(started.File("plan.dwg")));
             Assert.Equal("two", started.Revisions().First().Name);
+
+            // The ignore file keeps the restored folder out of the next revision.
+            started.Module.DoBackup("three", "");
+            var copy = Host.NewFolder();
+            new Content(started.Project).RevertInto(started.Revisions().First(), copy);
+            Assert.True(File.Exists(Path.Combine(copy, "plan.dwg")));
+            Assert.False(Directory.Exists(Path.Combine(copy, "backup")));
         }
     }
 }
