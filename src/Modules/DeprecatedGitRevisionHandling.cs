@@ -116,8 +116,9 @@ namespace Archiver.Modules {
         file.Delete();
         deleteAction(file.FullName);
       }
+      var fileSystem = new FileSystem(m_logger);
       foreach (DirectoryInfo dir in sDir.GetDirectories().Where(d => !BackupPlugin.sSubDirsToSkip.Contains(d.Name))) {
-        new FileSystem(m_logger).DeleteDirectoryIgnoringReadOnlyFiles(dir.FullName);
+        fileSystem.DeleteDirectoryIgnoringReadOnlyFiles(dir.FullName);
         deleteAction(dir.FullName);
       }
     }
