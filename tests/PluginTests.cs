@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Windows.Forms;
@@ -46,9 +47,9 @@ namespace Archiver.Tests
 
         /// <summary>
         /// A project with plan.dwg "first" (the start's Autobackup), then plan.dwg "second" and
-        /// added.dxf (revision "two"); the user picks the older revision in the dialog.
+        /// added.dxf (revision "two").
         /// </summary>
-        private static Started RestoreTheOlderRevision(string button)
+        private static Started ProjectWithTwoRevisions()
         {
             var project = Host.NewFolder();
             File.WriteAllText(Path.Combine(project, "plan.dwg"), "first");
@@ -56,24 +57,30 @@ namespace Archiver.Tests
             File.WriteAllText(started.File("plan.dwg"), "second");
             File.WriteAllText(started.File("added.dxf"), "later");
             started.Module.DoBackup("two", "");
+            return started;
+        }
 
-            Assert.True(Ui.Drive(() => started.Module.AutomaticBackupsUI(started.Bridge),
+        /// <summary>
+        /// The user picks the older revision in the dialog, confirms, then gives the answers.
+        /// </summary>
+        private static void RestoreTheOlderRevision(Started started, string button, params Func<Form, Action>[] answers)
+        {
+            Assert.True(Ui.Drive(() => started.Module.AutomaticBackupsUI(started.Bridge), new[] {
                 Ui.Click<AutomaticBackupsUI>(button),
                 Ui.Click<SelectRevisionUI>("ok", form =>
                 {
                     var grid = Ui.Find<DataGridView>(form, "dataGridView1");
                     grid.CurrentCell = grid.Rows[1].Cells[0];
                 }),
-                Ui.Answer(DialogResult.Yes, Host.Localization.localize("Archiver", "MessageBox_ConfirmRestore")),
-                Ui.Answer(DialogResult.OK),
-                Ui.Click<AutomaticBackupsUI>("close")));
-            return started;
+                Ui.Answer(DialogResult.Yes, Host.Localization.localize("Archiver", "MessageBox_ConfirmRestore")) }
+                .Concat(answers).Concat(new[] { Ui.Click<AutomaticBackupsUI>("close") }).ToArray()));
         }
 
         [Fact]
         public void RestoringAnOlderRevisionBringsItsFilesBackIntoTheProject()
         {
-            var started = RestoreTheOlderRevision("restoreRevisionButton");
+            var started = ProjectWithTwoRevisions();
+            RestoreTheOlderRevision(started, "restoreRevisionButton", Ui.Answer(DialogResult.OK));
 
             Assert.Equal("first", File.ReadAllText(started.File("plan.dwg")));
             Assert.False(File.Exists(started.File("added.dxf")));
@@ -82,9 +89,35 @@ namespace Archiver.Tests
         }
 
         [Fact]
+        public void ARestoreCancelledOverALockedFileChangesNothingAndSaysItFailed()
+        {
+            var started = ProjectWithTwoRevisions();
+            var revisions = started.Revisions().Count;
+            string told = null;
+            using (File.Open(started.File("plan.dwg"), FileMode.Open, FileAccess.Read, FileShare.None))
+            {
+                RestoreTheOlderRevision(started, "restoreRevisionButton",
+                    Ui.Answer(DialogResult.Cancel),
+                    // Mono's message box keeps its text in msgbox_text.
+                    form => form.GetType().Name == "MessageBoxForm" ? () =>
+                    {
+                        told = (string)form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+                        form.DialogResult = DialogResult.OK;
+                    } : (Action)null);
+            }
+
+            Assert.Equal(Host.Localization.localize("Archiver", "MessageBox_FailedToRestoreProject"), told);
+            Assert.Equal("second", File.ReadAllText(started.File("plan.dwg")));
+            Assert.True(File.Exists(started.File("added.dxf")));
+            Assert.Equal(revisions, started.Revisions().Count);
+            Assert.Equal(new[] { "closeProject", "openProject" }, started.Bridge.Calls);
+        }
+
+        [Fact]
         public void RestoringIntoASubFolderLeavesTheProjectAlone()
         {
-            var started = RestoreTheOlderRevision("restoreIntoButton");
+            var started = ProjectWithTwoRevisions();
+            RestoreTheOlderRevision(started, "restoreIntoButton", Ui.Answer(DialogResult.OK));
 
             var restored = Directory.GetDirectories(started.File("backup")).Single();
             Assert.Equal("first", File.ReadAllText(Path.Combine(restored, "plan.dwg")));

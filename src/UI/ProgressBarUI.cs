@@ -190,8 +190,8 @@ namespace Archiver.UI
 
 		/// <summary>
 		/// Runs on the UI thread after DoWork ends, whether it succeeded or threw. DialogResult is
-		/// always set to OK here, so an Abort set inside DoWork does not reach the caller; e.Error
-		/// is only logged.
+		/// OK only when DoWork ended without error and with e.Result true, else Abort; e.Error is
+		/// logged.
 		/// </summary>
 		private void backgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
@@ -210,7 +210,7 @@ namespace Archiver.UI
 			{
 				m_logger.Error("Error in progress bar dialog: "+e.Error.ToString());
 			}
-			DialogResult = DialogResult.OK;
+			DialogResult = e.Error == null && (bool)e.Result ? DialogResult.OK : DialogResult.Abort;
 
 			Close();
 		}
