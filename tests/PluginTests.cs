@@ -9,6 +9,8 @@ using System.Windows.Forms;
 using Archiver.Impl.Domain;
 using Archiver.UI;
 
+using weldavik.module.archiver;
+
 using Xunit;
 
 namespace Archiver.Tests
@@ -43,6 +45,20 @@ namespace Archiver.Tests
             var started = new Started(project);
             started.Module.DoBackup("named", "a description");
             started.Module.AutoBackup(true);
+        }
+
+        [Fact]
+        public void StartWithAMissingUserFolderAndTheSettingsDialogThrowNothingToTheHost()
+        {
+            var project = Host.NewFolder();
+            var directories = Host.NewDirectories(project);
+            Directory.Delete(directories.userDirectories().Single());
+            var module = new ArchiverModule();
+
+            module.StartAutomaticBackups(directories, Host.Localization, @"Software\WeldavikTests\" + Guid.NewGuid().ToString("N"));
+            module.AutomaticBackupsUI(new Bridge());
+
+            Assert.False(Directory.Exists(Path.Combine(project, ".git")));
         }
 
         /// <summary>
@@ -80,6 +96,8 @@ namespace Archiver.Tests
         public void RestoringAnOlderRevisionBringsItsFilesBackIntoTheProject()
         {
             var started = ProjectWithTwoRevisions();
+            // Read-only, as Mono reports it to a user other than root.
+            File.SetAttributes(started.File("added.dxf"), FileAttributes.ReadOnly);
             RestoreTheOlderRevision(started, "restoreRevisionButton", Ui.Answer(DialogResult.OK));
 
             Assert.Equal("first", File.ReadAllText(started.File("plan.dwg")));

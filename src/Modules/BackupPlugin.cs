@@ -301,17 +301,17 @@ namespace Archiver.Modules
                 // Parameter Check
                 if (weldavikDirectories == null)
                 {
-                    throw new System.ArgumentNullException("Weldavik directories must not be null.", "weldavikDirectories");
+                    throw new System.ArgumentNullException("weldavikDirectories", "Weldavik directories must not be null.");
                 }
 
                 if (localization == null)
                 {
-                    throw new System.ArgumentNullException("Localization must not be null.", "localization");
+                    throw new System.ArgumentNullException("localization", "Localization must not be null.");
                 }
 
                 if (string.IsNullOrWhiteSpace(registryKey))
                 {
-                    throw new System.ArgumentNullException("No information about windows registry key.", "registryKey");
+                    throw new System.ArgumentNullException("registryKey", "No information about windows registry key.");
                 }
 
                 // Init of member fields
@@ -339,8 +339,8 @@ namespace Archiver.Modules
                     throw new System.ArgumentException($"User directory '{userDirectory}' does not exist.", "weldavikDirectories");
                 }
 
-                // Logging becomes available only from here on; any exception thrown before this
-                // point makes the catch block's LogHelper call throw in turn.
+                // Logging becomes available only from here on; an exception thrown before this
+                // point is not logged.
                 m_LogPath = userDirectory;
 
                 LogHelper.log("vStartAutomaticBackups", $"begin");
@@ -419,7 +419,10 @@ namespace Archiver.Modules
             }
             catch (System.Exception ex)
             {
-                LogHelper.log("vStartAutomaticBackups", $"Error during startup of archiver: {ex.ToString()}");
+                if (!string.IsNullOrWhiteSpace(this.m_LogPath) && this.LogInstance != null)
+                {
+                    LogHelper.log("vStartAutomaticBackups", $"Error during startup of archiver: {ex.ToString()}");
+                }
             }
             finally
             {
@@ -485,7 +488,11 @@ namespace Archiver.Modules
             }
             catch (System.Exception ex)
             {
-                LogInstance.Error("Error during opening of settings dialog: " + ex.ToString());
+                try
+                {
+                    LogInstance.Error("Error during opening of settings dialog: " + ex.ToString());
+                }
+                catch (System.Exception) { }
             }
             finally
             {
@@ -730,8 +737,9 @@ namespace Archiver.Modules
                 try
                 {
                     // Opening a file for read and write fails while another process holds it open
-                    // without sharing.
-                    using (FileStream _ = System.IO.File.Open(fileName, FileMode.Open, FileAccess.ReadWrite))
+                    // without sharing. A read-only file is opened for read, which fails the same way.
+                    var access = File.GetAttributes(fileName).HasFlag(FileAttributes.ReadOnly) ? FileAccess.Read : FileAccess.ReadWrite;
+                    using (FileStream _ = System.IO.File.Open(fileName, FileMode.Open, access))
                     { }
                 }
                 catch (System.IO.IOException ex)
