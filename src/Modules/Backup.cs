@@ -207,8 +207,11 @@ namespace Archiver.Modules {
       // The flag is raised only around saveFiles, so the plugin can tell this save apart from an
       // ordinary one.
       m_BackupPlugin.m_boArchivingInProgress = true;
-      m_BackupPlugin.m_archiverBridge.saveFiles();
-      m_BackupPlugin.m_boArchivingInProgress = false;
+      try {
+        m_BackupPlugin.m_archiverBridge.saveFiles();
+      } finally {
+        m_BackupPlugin.m_boArchivingInProgress = false;
+      }
     }
 
     public void Dispose() {

@@ -161,6 +161,9 @@ namespace Archiver.UI {
       if (disposing && (components != null)) {
         components.Dispose();
       }
+      if (disposing && (m_ManualBackupUI != null)) {
+        ((Form)m_ManualBackupUI).Dispose();
+      }
       base.Dispose(disposing);
     }
 
